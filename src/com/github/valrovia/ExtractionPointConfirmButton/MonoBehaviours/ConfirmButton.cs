@@ -154,14 +154,14 @@ namespace com.github.valrovia.ExtractionPointConfirmButton.MonoBehaviours
             {
                 _buttonAnimationEval += Time.deltaTime * 2f;
                 _buttonAnimationEval = Mathf.Clamp01(_buttonAnimationEval);
-                var num = _extractionPoint.buttonPressAnimationCurve.Evaluate(_buttonAnimationEval);
+                var curveValue = _extractionPoint.buttonPressAnimationCurve.Evaluate(_buttonAnimationEval);
                 Color colorA = new Color(1f, 0.5f, 0f, 1f);
                 // Emission moves from orange toward white along the point's press curve.
-                _buttonVisualTransform.GetComponent<MeshRenderer>().material.SetColor("_EmissionColor", Color.Lerp(colorA, Color.white, num));
+                _buttonVisualTransform.GetComponent<MeshRenderer>().material.SetColor("_EmissionColor", Color.Lerp(colorA, Color.white, curveValue));
                 // Height is kept between 0.5 and 1, so the button never looks flatter than half
                 // during the animation.
-                num = Mathf.Clamp(num, 0.5f, 1f);
-                _buttonVisualTransform.localScale = new Vector3(1f, num, 1f);
+                curveValue = Mathf.Clamp(curveValue, 0.5f, 1f);
+                _buttonVisualTransform.localScale = new Vector3(1f, curveValue, 1f);
                 if (_buttonAnimationEval >= 1f)
                 {
                     _buttonAnimation = false;
