@@ -155,9 +155,8 @@ namespace com.github.valrovia.ExtractionPointConfirmButton.MonoBehaviours
                 _buttonAnimationEval += Time.deltaTime * 2f;
                 _buttonAnimationEval = Mathf.Clamp01(_buttonAnimationEval);
                 var curveValue = _extractionPoint.buttonPressAnimationCurve.Evaluate(_buttonAnimationEval);
-                Color colorA = new Color(1f, 0.5f, 0f, 1f);
                 // Emission moves from orange toward white along the point's press curve.
-                _buttonVisualTransform.GetComponent<MeshRenderer>().material.SetColor("_EmissionColor", Color.Lerp(colorA, Color.white, curveValue));
+                _buttonVisualTransform.GetComponent<MeshRenderer>().material.SetColor("_EmissionColor", Color.Lerp(new Color(1f, 0.5f, 0f, 1f), Color.white, curveValue));
                 // Height is kept between 0.5 and 1, so the button never looks flatter than half
                 // during the animation.
                 curveValue = Mathf.Clamp(curveValue, 0.5f, 1f);
