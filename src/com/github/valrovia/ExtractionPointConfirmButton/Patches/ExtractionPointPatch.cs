@@ -159,17 +159,17 @@ namespace com.github.valrovia.ExtractionPointConfirmButton.Patches
                 return;
             }
 
-            bool value = true;
+            bool holdExtraction = true;
 
             if (_timeConfirms.TryGetValue(extractionPoint, out float timeConfirm))
             {
                 if (Time.realtimeSinceStartup - timeConfirm <= 2f)
                 {
-                    value = false;
+                    holdExtraction = false;
                 }
             }
 
-            if (value)
+            if (holdExtraction)
             {
                 extractionPoint.successDelay = 1.5f;
             }
