@@ -113,8 +113,6 @@ namespace com.github.valrovia.ExtractionPointConfirmButton.Patches
             }
 
             GameObject prefab = Assets.ConfirmButtonPrefab;
-            Vector3 position = scale.position;
-            Quaternion rotation = scale.rotation;
 
             if (prefab == null)
             {
@@ -124,7 +122,7 @@ namespace com.github.valrovia.ExtractionPointConfirmButton.Patches
 
             // Spawns by prefab name, which relies on the registration done in
             // Assets.OnAssetBundleLoaded.
-            GameObject gameObject = REPOLib.Modules.NetworkPrefabs.SpawnNetworkPrefab(prefab.name, position, rotation);
+            GameObject gameObject = REPOLib.Modules.NetworkPrefabs.SpawnNetworkPrefab(prefab.name, scale.position, scale.rotation);
 
             if (gameObject == null)
             {
